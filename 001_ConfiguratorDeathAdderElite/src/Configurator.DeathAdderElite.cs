@@ -161,6 +161,48 @@ namespace Configurator.DeathAdderElite
                     device.Product_ID);
         }
 
+        // What the device does not do: settings are stored elsewhere and only set on the device,
+        // the limits are only read from it, and surfaces live in storage alone.
+        public bool Add(ref FeatureMode item) => false;
+        public bool Delete(FeatureMode item) => false;
+        public bool Get(ref FeatureMode item) => false;
+
+        public bool Add(ref DPILimits item) => false;
+        public bool Delete(DPILimits item) => false;
+        public bool Set(DPILimits item) => false;
+
+        public bool Add(ref LedPowerState item) => false;
+        public bool Delete(LedPowerState item) => false;
+        public bool Get(ref LedPowerState item) => false;
+
+        public bool AddSurface(Device device, ref Surface surface) => false;
+        public bool DeleteSurface(Device device, Guid guid) => false;
+        public bool RenameSurface(Device device, Surface surface) => false;
+        public bool GetSurface(Device device, ref Surface surface) => false;
+
+        public bool Add(ref SensorCalibration item) => false;
+        public bool Delete(SensorCalibration item) => false;
+
+        public bool Add(ref PollingRate item) => false;
+        public bool Delete(PollingRate item) => false;
+        public bool Get(ref PollingRate item) => false;
+
+        public bool Add(ref DPI item) => false;
+        public bool Delete(DPI item) => false;
+        public bool Get(ref DPI item) => false;
+
+        public bool Add(ref DPIStages item) => false;
+        public bool Delete(DPIStages item) => false;
+        public bool Get(ref DPIStages item) => false;
+
+        public bool Add(ref LedBrightness item) => false;
+        public bool Delete(LedBrightness item) => false;
+        public bool Get(ref LedBrightness item) => false;
+
+        public bool Add(ref Mappings item) => false;
+        public bool Delete(Mappings item) => false;
+        public bool Get(ref Mappings item) => false;
+
         /// <summary>
         /// Every setter below follows one rule. A null handler logs an error and returns false. A
         /// null item returns true without touching the device. Otherwise the handler's result is

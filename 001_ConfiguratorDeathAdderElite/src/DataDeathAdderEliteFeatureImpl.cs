@@ -1291,9 +1291,9 @@ namespace Configurator.DeathAdderElite
             if (_mappingResolver != null && _defaultMappingsResolver != null && _checker != null)
             {
                 // The defaults are looked up for the same device as the stored mappings, so the
-                // checker compares like with like.
+                // checker compares like with like; an item of a profile carries it in the profile.
                 var _defaultMapping = new DefaultMappings();
-                _defaultMapping.Device = item.Device;
+                _defaultMapping.Device = item.Device ?? item.Profile?.Device;
 
                 // Short-circuit: if the stored mappings cannot be read, the defaults are not
                 // fetched.

@@ -544,9 +544,9 @@ namespace Configurator.DeathAdderElite
         }
 
         /// <summary>
-        /// A non-zero handle that matches a connected device returns at once. Otherwise the first
-        /// device with this model's product ID gets the changed mappings, and only when the changed
-        /// list is not empty.
+        /// A non-zero handle that matches no connected device returns at once. Otherwise the device
+        /// with that handle, or for handle 0 the first device with this model's product ID, gets
+        /// the changed mappings, and only when the changed list is not empty.
         /// </summary>
         private void _checker_MappingsUpdated(long handle)
         {
@@ -554,11 +554,11 @@ namespace Configurator.DeathAdderElite
             if (handle != 0)
             {
                 device = Configurator.Devices.FirstOrDefault(d => d.Handle == handle);
-                if (device != null)
+                if (device == null)
                     return;
             }
 
-            device = Configurator.Devices.FirstOrDefault(d => d.Product_ID == Configurator.DeviceInstance.Product_ID);
+            device = device ?? Configurator.Devices.FirstOrDefault(d => d.Product_ID == Configurator.DeviceInstance.Product_ID);
             if (device != null)
             {
                 Mappings mapping = new Mappings() { Device = device };

@@ -13,7 +13,7 @@ namespace Resolver
     using Contract.MappingsLib;
     using Contract.MappingStateLib;
     using MappingBaseM;
-    using JalnoRix3_ManagedCommon;
+    using RSy3_ManagedCommon;
 
     /// <summary>
     /// Resolves mapping requests for a device by wrapping it in a native device instance and

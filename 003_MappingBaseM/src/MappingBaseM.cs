@@ -4,6 +4,8 @@ using System.Runtime.InteropServices;
 using Common.DeviceCallbacks;
 using Common.DeviceDetection;
 using Common.Feature.Mode;
+using Common.Feature.ModeLib;
+using Common.Internal;
 using Common.MacroLib;
 using Contract.Common;
 using Contract.MappingsLib;
@@ -18,6 +20,16 @@ namespace MappingBaseM
     public unsafe class CMapCtrlM : IDisposable
     {
         sRSy3_MapCtrl* m_pCtrl;
+
+        /// <summary>
+        /// Fills a new 16-byte native block with the mapping's input.
+        /// </summary>
+        public CMapCtrlM(Mapping pMapping)
+        {
+            m_pCtrl = (sRSy3_MapCtrl*)Module1.@new(16);
+            m_pCtrl->DKMInput = (ushort)pMapping.DKMInput;
+            m_pCtrl->InputType = (ushort)pMapping.InputType;
+        }
 
         protected virtual void Dispose([MarshalAs(UnmanagedType.U1)] bool disposing)
         {
@@ -104,6 +116,40 @@ namespace MappingBaseM
         protected IDictionary<ushort, DKMInput> m_pWsDKMIds;
         protected IDictionary<Int32, CSerialInfo> m_pSerialInfo;
 
+        /// <summary>
+        /// Keeps the host's callbacks and macro events, follows device detection and the feature
+        /// mode, and registers the devices that are already connected.
+        /// </summary>
+        protected MappingBase(IDeviceDetection pDetection, IFeatureModeEvents pIFeatureMode, IThreadSafeList<ConnectedDevice> pDevices,
+            MacroEventDictionary pWsMacroEvents, IMacroCallback pMacroCallback, IGUIDCallback pGUIDCallback,
+            IWindowsCommandCallback pIWsCbCmd, IInterDeviceCallback pIWsCbID, IBrightnessCallback pIWsCbLed,
+            IKeymapSwitchCallback pIWsCbKMSwitch, IProfileCallback pIWsCbProfile)
+        {
+            m_pWsMacroEvents = pWsMacroEvents;
+            m_pIWsCbMacro = pMacroCallback;
+            m_pIWsCbGUID = pGUIDCallback;
+            m_pIWsCbCmd = pIWsCbCmd;
+            m_pIWsCbID = pIWsCbID;
+            m_pIWsCbLed = pIWsCbLed;
+            m_pIWsCbKMSwitch = pIWsCbKMSwitch;
+            m_pIWsCbProfile = pIWsCbProfile;
+
+            if (pDetection != null)
+            {
+                pDetection.DeviceAdded += DeviceAdded;
+                pDetection.DeviceRemoved += DeviceRemoved;
+            }
+
+            if (pIFeatureMode != null)
+            {
+                pIFeatureMode.DriverModeSet += DriverModeSet;
+                pIFeatureMode.FirmwareModeSet += FirmwareModeSet;
+            }
+
+            foreach (ConnectedDevice connectedDevice in pDevices.List)
+                DeviceAdded(new DeviceDetection_EventArgs { Device = connectedDevice.Device });
+        }
+
         private void ReleaseResources()
         {
         }
@@ -171,6 +217,18 @@ namespace MappingBaseM
                                bool bEnabled)
         {
             bool result = Module1.Mapping_SetEnabled(pDevInst, bEnabled);
+
+            GC.KeepAlive(this);
+            return result;
+        }
+
+        /// <summary>
+        /// Sends one mapping, held in its native block, to the device.
+        /// </summary>
+        [return: MarshalAs(UnmanagedType.U1)]
+        protected bool SetMapping(sDeviceInst* pDevInst, sRSy3_MapCtrl* pMapCtrl, Mapping pMapping)
+        {
+            bool result = Module1.Mapping_SetMapping(pDevInst, pMapCtrl);
 
             GC.KeepAlive(this);
             return result;

@@ -7,21 +7,47 @@ namespace Resolver
     /// Resolver for LedBrightness items. Only Set reaches the device; Add, Delete and Get always
     /// return false. Native device add, remove and brightness calls go through Module1.
     /// </summary>
-    public class LightingBrightnessResolver : Common.Internal.IDeviceFeatureResolver<Contract.LedBrightnessLib.LedBrightness>, IDisposable
+    public unsafe class LightingBrightnessResolver : Common.Internal.IDeviceFeatureResolver<Contract.LedBrightnessLib.LedBrightness>, IDisposable
     {
         private int m_id;
         private Common.Configurator.IFeatureManager m_featureManager;
         private Common.LightingLib.IChromaLightingState m_chromaLightingState;
         private Common.DeviceCallbacks.IBrightnessCallback m_pIWsCb;
 
+        public LightingBrightnessResolver(Common.DeviceDetection.IDeviceDetection detection,
+                                          Common.Internal.IThreadSafeList<Common.Internal.ConnectedDevice> devices,
+                                          Common.Configurator.IFeatureManager featureManager,
+                                          Common.LightingLib.IChromaLightingState chromaLightingState,
+                                          Common.DeviceCallbacks.IBrightnessCallback pIWsCb)
+        {
+            m_featureManager = featureManager;
+            m_chromaLightingState = chromaLightingState;
+            m_pIWsCb = pIWsCb;
+
+            if (detection != null)
+            {
+                detection.DeviceAdded += DeviceAdded;
+                detection.DeviceRemoved += DeviceRemoved;
+            }
+
+            foreach (Common.Internal.ConnectedDevice connectedDevice in devices.List)
+                DeviceAdded(new Common.DeviceDetection.DeviceDetection_EventArgs { Device = connectedDevice.Device });
+
+            Id = (int)Module1.Feature_GetModulePid();
+
+            // Brightness changes made on the device come back through this callback.
+            Module1.Feature_RegisterCallback(LedBrightCallbackFn);
+            GC.KeepAlive(this);
+        }
+
         public virtual void DeviceAdded(Common.DeviceDetection.DeviceDetection_EventArgs args)
         {
             // The managed wrapper is disposed in the finally block, so it is released even if the
             // native call throws.
-            ValdeNia_ManagedCommon.CDeviceInstM __DeviceInst__ = null;
+            RSy3_ManagedCommon.CDeviceInstM __DeviceInst__ = null;
             try
             {
-                __DeviceInst__ = (new ValdeNia_ManagedCommon.CDeviceInstM(args.Device));
+                __DeviceInst__ = (new RSy3_ManagedCommon.CDeviceInstM(args.Device));
 
                 // Handle device added
                 Module1.Feature_AddDevice(__DeviceInst__.DeviceInst());
@@ -40,10 +66,10 @@ namespace Resolver
 
         public virtual void DeviceRemoved(Common.DeviceDetection.DeviceDetection_EventArgs args)
         {
-            ValdeNia_ManagedCommon.CDeviceInstM __DeviceInst__ = null;
+            RSy3_ManagedCommon.CDeviceInstM __DeviceInst__ = null;
             try
             {
-                __DeviceInst__ = (new ValdeNia_ManagedCommon.CDeviceInstM(args.Device));
+                __DeviceInst__ = (new RSy3_ManagedCommon.CDeviceInstM(args.Device));
 
                 // Handle device removed
                 Module1.Feature_RemoveDevice(__DeviceInst__.DeviceInst());
@@ -85,11 +111,11 @@ namespace Resolver
 
         public virtual bool Set(Contract.LedBrightnessLib.LedBrightness pItem)
         {
-            ValdeNia_ManagedCommon.CDeviceInstM __DeviceInst__ = null;
+            RSy3_ManagedCommon.CDeviceInstM __DeviceInst__ = null;
             bool success;
             try
             {
-                __DeviceInst__ = (new ValdeNia_ManagedCommon.CDeviceInstM(pItem.Device));
+                __DeviceInst__ = (new RSy3_ManagedCommon.CDeviceInstM(pItem.Device));
 
                 success = false;
                 // The lighting-effects on/off state is only synced for devices that have either

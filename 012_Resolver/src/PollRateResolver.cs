@@ -5,11 +5,11 @@ using Common.Internal;
 
 using Contract.PollingRateLib;
 
-using ValdeNia_ManagedCommon;
+using RSy3_ManagedCommon;
 
 namespace Resolver
 {
-    public class PollRateResolver : IDeviceFeatureResolver<PollingRate>, IDisposable
+    public unsafe class PollRateResolver : IDeviceFeatureResolver<PollingRate>, IDisposable
     {
         private int id;
         /// <summary>
@@ -74,6 +74,14 @@ namespace Resolver
             }
 
             return result != 0;
+        }
+
+        /// <summary>
+        /// The polling rate is only set on the device, never read back.
+        /// </summary>
+        public virtual bool Get(ref PollingRate rpItem)
+        {
+            return false;
         }
 
         protected virtual void Dispose(bool disposing)

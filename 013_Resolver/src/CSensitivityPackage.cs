@@ -21,12 +21,12 @@ namespace Resolver
         /// </summary>
         public CSensitivityPackage() : base()
         {
-            NativeMethods.Feature_Init();
+            Module1.Feature_Init();
         }
 
         private void InitializeComponent()
         {
-            NativeMethods.Feature_DeInit();
+            Module1.Feature_DeInit();
         }
 
         public virtual void RegisterServices(Container container)
@@ -44,7 +44,7 @@ namespace Resolver
             // Tear-down runs only on explicit disposal, because no finalizer calls it.
             if (disposing)
             {
-                NativeMethods.Feature_DeInit();
+                Module1.Feature_DeInit();
             }
         }
 

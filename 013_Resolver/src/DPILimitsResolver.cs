@@ -3,6 +3,7 @@
 using Common.Internal;
 using System;
 using Contract.DPILimitsLib;
+using RSy3_ManagedCommon;
 
 #endregion
 
@@ -16,7 +17,7 @@ namespace Resolver
         {
             // The Id comes from the same Feature_GetModulePid call as in DPIStageResolver, so both
             // resolvers report the same Id.
-            Id = (int)NativeMethods.Feature_GetModulePid();
+            Id = (int)Module1.Feature_GetModulePid();
         }
 
         private void InitializeComponent()
@@ -42,6 +43,22 @@ namespace Resolver
         public virtual bool Set(DPILimits pItem)
         {
             return false;
+        }
+
+        /// <summary>
+        /// Reads the sensor's DPI limits from the device into the item.
+        /// </summary>
+        public virtual unsafe bool Get(ref DPILimits rpItem)
+        {
+            uint min, max;
+            using (CDeviceInstM a_pDevice = new CDeviceInstM(rpItem.Device))
+            {
+                if (!Module1.Sens_GetDPILimits(a_pDevice.DeviceInst(), &min, &max))
+                    return false;
+            }
+            rpItem.Min = min;
+            rpItem.Max = max;
+            return true;
         }
 
         /// <summary>

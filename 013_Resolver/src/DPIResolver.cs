@@ -11,11 +11,34 @@ using Contract.DPILib;
 
 namespace Resolver
 {
-    public class DPIResolver : IDeviceFeatureResolver<DPI>, IDisposable
+    public unsafe class DPIResolver : IDeviceFeatureResolver<DPI>, IDisposable
     {
         private int m_Id;
 
         private IDPICallback m_pIWsCb;
+
+        public DPIResolver(IDeviceDetection detection, IThreadSafeList<ConnectedDevice> devices,
+                           Common.Feature.ModeLib.IFeatureModeEvents featureMode, IDPICallback pIWsCb)
+        {
+            m_pIWsCb = pIWsCb;
+
+            if (detection != null)
+            {
+                detection.DeviceAdded += DeviceAdded;
+                detection.DeviceRemoved += DeviceRemoved;
+            }
+
+            if (featureMode != null)
+            {
+                featureMode.DriverModeSet += DriverModeSet;
+                featureMode.FirmwareModeSet += FirmwareModeSet;
+            }
+
+            foreach (ConnectedDevice connectedDevice in devices.List)
+                DeviceAdded(new DeviceDetection_EventArgs { Device = connectedDevice.Device });
+
+            Id = (int)Module1.Feature_GetModulePid();
+        }
 
         private void InitializeComponent()
         {
@@ -29,7 +52,7 @@ namespace Resolver
         {
                 using (CDeviceInstM a_pDevice = new CDeviceInstM(args.Device))
                 {
-                    NativeMethods.Feature_AddDevice(a_pDevice.DeviceInst());
+                    Module1.Feature_AddDevice(a_pDevice.DeviceInst());
                 }
                 // Keeps this resolver reachable until the native call has finished.
                 GC.KeepAlive(this);
@@ -39,7 +62,7 @@ namespace Resolver
         {
                 using (CDeviceInstM a_pDevice = new CDeviceInstM(args.Device))
                 {
-                    NativeMethods.Feature_RemoveDevice(a_pDevice.DeviceInst());
+                    Module1.Feature_RemoveDevice(a_pDevice.DeviceInst());
                 }
                 GC.KeepAlive(this);
         }
@@ -50,13 +73,13 @@ namespace Resolver
         /// </summary>
         public virtual void DriverModeSet(global::Contract.Common.Device pDevice)
         {
-                NativeMethods.Feature_SetDriverMode(true);
+                Module1.Feature_SetDriverMode(true);
                 GC.KeepAlive(this);
         }
 
         public virtual void FirmwareModeSet(global::Contract.Common.Device pDevice)
         {
-                NativeMethods.Feature_SetDriverMode(false);
+                Module1.Feature_SetDriverMode(false);
                 GC.KeepAlive(this);
         }
 
@@ -83,12 +106,20 @@ namespace Resolver
             {
                 // Both native calls always run, even if the first one fails. The result is true
                 // only when both succeed.
-                l_Failed = !NativeMethods.Sens_SetDPI(a_pDevice.DeviceInst(), pItem.X, pItem.Y);
-                if (!NativeMethods.Sens_SetDPIIndependent(a_pDevice.DeviceInst(), pItem.Independent == true))
+                l_Failed = !Module1.Sens_SetDPI(a_pDevice.DeviceInst(), pItem.X, pItem.Y);
+                if (!Module1.Sens_SetDPIIndependent(a_pDevice.DeviceInst(), pItem.Independent == true))
                     l_Failed = true;
                 GC.KeepAlive(this);
             }
             return !l_Failed;
+        }
+
+        /// <summary>
+        /// The DPI is only set on the device, never read back.
+        /// </summary>
+        public virtual bool Get(ref DPI rpItem)
+        {
+            return false;
         }
 
         public event System.EventHandler<DPIEventArgs> DPIEvent;

@@ -3,6 +3,7 @@
 using Common.Internal;
 using System;
 using Contract.DPIStagesLib;
+using RSy3_ManagedCommon;
 
 #endregion
 
@@ -17,7 +18,7 @@ namespace Resolver
         /// </summary>
         public DPIStageResolver()
         {
-            Id = (int)NativeMethods.Feature_GetModulePid();
+            Id = (int)Module1.Feature_GetModulePid();
         }
 
         private void InitializeComponent()
@@ -46,6 +47,19 @@ namespace Resolver
         public virtual bool Get(ref DPIStages rpItem)
         {
             return false;
+        }
+
+        /// <summary>
+        /// Sends the stages and the active stage to the device.
+        /// </summary>
+        public virtual unsafe bool Set(DPIStages pItem)
+        {
+            sDPIStage* stages = stackalloc sDPIStage[pItem.Stages.Count];
+            for (int i = 0; i < pItem.Stages.Count; i++)
+                stages[i] = new sDPIStage { X = pItem.Stages[i].X, Y = pItem.Stages[i].Y };
+
+            using (CDeviceInstM a_pDevice = new CDeviceInstM(pItem.Device))
+                return Module1.Sens_SetDPIStages(a_pDevice.DeviceInst(), stages, (uint)pItem.Stages.Count, pItem.ActiveStage);
         }
 
         /// <summary>

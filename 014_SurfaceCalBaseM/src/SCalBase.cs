@@ -1,6 +1,6 @@
 using System;
 using Common.DeviceCallbacks;
-using ValdeNia_ManagedCommon;
+using RSy3_ManagedCommon;
 using Common.DeviceDetection;
 using Contract.SensorCalibrationLib;
 using Contract.Common;
@@ -73,7 +73,7 @@ namespace SurfaceCalBaseM
                     // A null device instance is reported with device id 0 instead of being
                     // dereferenced.
                     long deviceId = pDevInst.DeviceInst() != null ? (long)pDevInst.DeviceInst()->device : 0;
-                    m_pIWsCb.CalibrationStatusChange(deviceId, CalibrationStatus.SCService_Status_Stopped, null);
+                    m_pIWsCb.CalibrationStatusChange(deviceId, CalibrationStatus.Stopped, null);
                 }
 
                 GC.KeepAlive(this);
