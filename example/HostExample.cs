@@ -239,6 +239,13 @@ namespace HostExample
             {
                 case "Profile": return ProfileCommand(verb, args);
                 case "SensorCalibration": return CalibrationCommand(verb, args);
+                case "FeatureMode" when verb == "Set":
+                    // The service tells the parts that follow the feature mode.
+                    var mode = Item<FeatureMode>(args);
+                    bool ok = Do<FeatureMode>(r => r.Set(mode));
+                    if (ok && mode.Mode == 3) FeatureModes.RaiseDriverModeSet(Mouse);
+                    if (ok && mode.Mode == 4) FeatureModes.RaiseFirmwareModeSet(Mouse);
+                    return Show(ok, mode);
                 case "MappingState":
                     var state = Item<MappingState>(args);
                     return Show(Do<Mappings>(r => ((IMappingsResolver)r).Set(state)), state);
@@ -316,7 +323,7 @@ namespace HostExample
                 case "GetSurface": ok = Do<SensorCalibration>(r => Find(r) && Surfaces(r).GetSurface(Mouse, ref surface)); break;
                 case "DeleteSurface": ok = Do<SensorCalibration>(r => Find(r) && Surfaces(r).DeleteSurface(Mouse, surface.Id)); break;
                 case "StartCalibration": ok = Do<SensorCalibration>(r => Find(r) && Surfaces(r).StartCalibration(Mouse, surface.SurfaceID, surface.Id)); break;
-                case "StopCalibration": return Show(Do<SensorCalibration>(r => Surfaces(r).StopCalibration(Mouse)), calibration);
+                case "StopCalibration": ok = Do<SensorCalibration>(r => Surfaces(r).StopCalibration(Mouse)); break;
                 case "Get": return Show(Do<SensorCalibration>(r => r.Get(ref calibration)), calibration);
                 case "Set":
                     ok = Do<SensorCalibration>(r =>
@@ -372,6 +379,7 @@ namespace HostExample
                 case string s: return s;
                 case Device device: return $"#{device.Handle}";
                 case Profile profile: return profile.Name;
+                case Mapping mapping: return $"{mapping.InputType} {mapping.DKMInput}";
                 case IEnumerable list: return $"[{string.Join(", ", list.Cast<object>().Select(Format))}]";
             }
             Type type = value.GetType();

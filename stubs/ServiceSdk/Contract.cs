@@ -10,6 +10,11 @@ namespace Contract.Common
         public long Handle { get; set; }
         public uint Type { get; set; }
         public string Name { get; set; }
+
+        /// <summary>The UI compares devices with Equals: the same handle is the same device.</summary>
+        public override bool Equals(object obj) => obj is Device other && other.Handle == Handle;
+
+        public override int GetHashCode() => Handle.GetHashCode();
     }
 
     public class Profile
