@@ -1,17 +1,10 @@
-using System.Linq;
 using Xunit;
 
 namespace Tests
 {
     /// <summary>The configurator's rules that the jobs rest on.</summary>
-    public class ConfiguratorRuleTests
+    public class ConfiguratorRuleTests : HostTest
     {
-        private readonly HostExample.HostExample _host = new HostExample.HostExample();
-
-        private Module1.DeviceState Device => Module1.State(_host.Mouse.Handle);
-
-        private string Run(params string[] lines) => string.Join("\n", lines.Select(_host.Execute));
-
         [Fact]
         public void EitherTheDeviceOrStorageMakesASetSucceed()
         {

@@ -6,14 +6,19 @@ using Xunit;
 
 namespace Tests
 {
-    /// <summary>The service-side jobs, each from the host example's start on a user's input.</summary>
-    public class ServiceJobTests
+    /// <summary>A host example composed for each test, and the mouse stand-in's state.</summary>
+    public abstract class HostTest
     {
-        private readonly HostExample.HostExample _host = new HostExample.HostExample();
+        protected readonly HostExample.HostExample _host = new HostExample.HostExample();
 
-        private Module1.DeviceState Device => Module1.State(_host.Mouse.Handle);
+        protected Module1.DeviceState Device => Module1.State(_host.Mouse.Handle);
 
-        private string Run(params string[] lines) => string.Join("\n", lines.Select(_host.Execute));
+        protected string Run(params string[] lines) => string.Join("\n", lines.Select(_host.Execute));
+    }
+
+    /// <summary>The service-side jobs, each from the host example's start on a user's input.</summary>
+    public class ServiceJobTests : HostTest
+    {
 
         [Fact]
         public void StartLoadsEveryPackageAndListsTheMouseFeatures()
