@@ -251,7 +251,7 @@ namespace Ixtelin.Synapse3.MouseCalibrationControl
 					surface.MatID = item.Id;
 					surface.MatNameID = item.SurfaceID.ToString();
 					surface.IsCalibrated = item.IsCalibrated;
-					surface.MatType = ((item.SurfaceID.ToString() == "Custom") ? "Custom" : "");
+					surface.MatType = ((item.SurfaceID == SurfaceID.Surface_Custom) ? "Custom" : "");
 					if (_sensorCalibration.State == 1u)
 					{
 						surface.IsSelected = _sensorCalibration.ActiveSurfaceGuid == item.Id;

@@ -149,7 +149,7 @@ namespace Contract.MappingsLib
     /// <summary>The mouse button a mapping is for; the names are the UI's hardware key names.</summary>
     public enum MouseInput { NONE, LEFTCLICK, RIGHTCLICK, WHEELCLICK, WHEELUP, WHEELDOWN, MIDDLECLICK4, MIDDLECLICK5 }
 
-    public enum MappingGroup { DEFAULT, MOUSE, KEY, SENSITIVITY, MACRO, Multimedia, Windows8Charms, WindowShortcut, ProfileSwitch, LAUNCHPROGRAM, DISABLE, HYPERSHIFT }
+    public enum MappingGroup { MOUSE, KEY, SENSITIVITY, MACRO, Multimedia, Windows8Charms, WindowShortcut, ProfileSwitch, LAUNCHPROGRAM, DISABLE, HYPERSHIFT }
 
     public enum SensitivityAssignment { PLUS, MINUS, TOGGLE, INDEPENDENT_X_PLUS, INDEPENDENT_X_MINUS, INDEPENDENT_Y_PLUS }
 
