@@ -18,10 +18,10 @@ namespace Host
 {
     internal static class Copy
     {
-        private static readonly MethodInfo MemberwiseClone =
+        private static readonly MethodInfo CloneMethod =
             typeof(object).GetMethod("MemberwiseClone", BindingFlags.Instance | BindingFlags.NonPublic);
 
-        public static T Of<T>(T item) where T : class => (T)MemberwiseClone.Invoke(item, null);
+        public static T Of<T>(T item) where T : class => (T)CloneMethod.Invoke(item, null);
 
         public static object Get(object item, string property) => item.GetType().GetProperty(property)?.GetValue(item);
 
