@@ -174,7 +174,8 @@ namespace HostExample
                        : words[0] == "host" ? Raise(words.Skip(1).ToArray())
                        : Command(words[0], words.Length > 1 ? words[1] : "", args);
             }
-            catch (Exception e) when (e is FormatException || e is KeyNotFoundException || e is ArgumentException)
+            catch (Exception e) when (e is FormatException || e is OverflowException || e is InvalidCastException || e is KeyNotFoundException
+                                       || e is ArgumentException || e is IndexOutOfRangeException)
             {
                 result = $"bad line: {e.Message}";
             }
@@ -252,8 +253,9 @@ namespace HostExample
             }
 
             Type type = Features.FirstOrDefault(t => t.Name == feature) ?? throw new ArgumentException($"unknown feature {feature}");
-            return (string)GetType().GetMethod(nameof(Plain), BindingFlags.NonPublic | BindingFlags.Instance)
-                .MakeGenericMethod(type).Invoke(this, new object[] { verb, args });
+            // A delegate, unlike Invoke, lets what Plain throws through unwrapped.
+            return ((Func<string, Dictionary<string, string>, string>)GetType().GetMethod(nameof(Plain), BindingFlags.NonPublic | BindingFlags.Instance)
+                .MakeGenericMethod(type).CreateDelegate(typeof(Func<string, Dictionary<string, string>, string>), this))(verb, args);
         }
 
         private string Plain<T>(string verb, Dictionary<string, string> args) where T : new()
