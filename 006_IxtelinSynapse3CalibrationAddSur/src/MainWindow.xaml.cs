@@ -238,7 +238,7 @@ namespace Ixtelin.Synapse3.CalibrationAddSurfacePopUp
             // custom support.
             if (objDevice.Product_ID != 90 && objDevice.Product_ID != 99 && objDevice.Product_ID != 97 && objDevice.Product_ID != 98 && objDevice.Product_ID != 106 && ((objDevice.Product_ID != 107)) && _deviceInstance.SupportsCustomCalibration)
             {
-                Surface surface = new Surface { Id = Guid.NewGuid(), IsCalibrated = false, SurfaceID = SurfaceID.None };
+                Surface surface = new Surface { Id = Guid.NewGuid(), IsCalibrated = false, SurfaceID = SurfaceID.Surface_Custom };
                 surfaceCollection.Add(surface);
                 matcollection.Add(new IxtelinMatCalibration()
                 {

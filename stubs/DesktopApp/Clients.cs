@@ -37,12 +37,6 @@ namespace Ixtelin.Synapse3.Common
     {
         private static readonly List<Profile> profiles = new List<Profile>();
 
-        public void Add(Profile profile)
-        {
-            lock (profiles)
-                profiles.Add(profile);
-        }
-
         public List<Profile> GetByDeviceHandle(long handle)
         {
             lock (profiles)
@@ -53,12 +47,6 @@ namespace Ixtelin.Synapse3.Common
     public class MappingClient
     {
         private static readonly Dictionary<Guid, Mappings> mappings = new Dictionary<Guid, Mappings>();
-
-        public void Set(Mappings item)
-        {
-            lock (mappings)
-                mappings[item.Profile.ProfileId] = item;
-        }
 
         /// <summary>The profile's mappings; a profile without any has an empty list.</summary>
         public Mappings Get(Profile profile)
