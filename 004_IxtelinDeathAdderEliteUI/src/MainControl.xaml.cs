@@ -453,7 +453,11 @@ namespace Ixtelin.DeathAdderElite.UI
                 {
                     string defaultName = ((Ixtelin.Synapse3.Advanced.ViewModel.DeathAdderEliteVM)DataContext).GetDeathAdderElite.ButtonActionName;
                     (GetSetObjIBaseModel as DefaultModel).UpdateTranslations(defaultName);
-                    (oldButtonActionBaseModel as DefaultModel).UpdateTranslations(defaultName);
+                    // The saved action can be another model when the edit changed it to the default.
+                    if (oldButtonActionBaseModel is DefaultModel)
+                        (oldButtonActionBaseModel as DefaultModel).UpdateTranslations(defaultName);
+                    else
+                        oldButtonActionBaseModel.UpdateTranslations();
                 }
             }
             LightingEffects.UtilityFunctions_LanguageChanged();

@@ -1889,28 +1889,27 @@ namespace Ixtelin.Synapse3.DeathAdderElite
                                 }
                                 MacrosConfigrationModel objModel = new MacrosConfigrationModel();
                                 objModel.RepeatCount = objMapping.MacroGroup.RepeatCount;
-                                // The playback option is taken from the new model's initial
-                                // selection and written back into the mapping. It is not read from
-                                // the mapping.
-                                if (objModel.SelectedPlybackOption.Option == UtilityFunctions.GetStringValue(PlayBackOptionsEnum.HEX_1))
+                                // The playback option is read from the mapping into the new
+                                // model's selection.
+                                if (objMapping.MacroGroup.MacroPlaybackOption == MacroPlaybackOption.HOLD)
                                 {
-                                    objMapping.MacroGroup.MacroPlaybackOption = MacroPlaybackOption.HOLD;
+                                    objModel.SelectedPlybackOption.Option = UtilityFunctions.GetStringValue(PlayBackOptionsEnum.HEX_1);
                                 }
-                                else if (objModel.SelectedPlybackOption.Option == UtilityFunctions.GetStringValue(PlayBackOptionsEnum.HEX_0))
+                                else if (objMapping.MacroGroup.MacroPlaybackOption == MacroPlaybackOption.ONCE)
                                 {
-                                    objMapping.MacroGroup.MacroPlaybackOption = MacroPlaybackOption.ONCE;
+                                    objModel.SelectedPlybackOption.Option = UtilityFunctions.GetStringValue(PlayBackOptionsEnum.HEX_0);
                                 }
-                                else if (objModel.SelectedPlybackOption.Option == UtilityFunctions.GetStringValue(PlayBackOptionsEnum.HEX_2))
+                                else if (objMapping.MacroGroup.MacroPlaybackOption == MacroPlaybackOption.TOGGLE)
                                 {
-                                    objMapping.MacroGroup.MacroPlaybackOption = MacroPlaybackOption.TOGGLE;
+                                    objModel.SelectedPlybackOption.Option = UtilityFunctions.GetStringValue(PlayBackOptionsEnum.HEX_2);
                                 }
-                                else if (objModel.SelectedPlybackOption.Option == UtilityFunctions.GetStringValue(PlayBackOptionsEnum.HEX_3))
+                                else if (objMapping.MacroGroup.MacroPlaybackOption == MacroPlaybackOption.REPEAT)
                                 {
-                                    objMapping.MacroGroup.MacroPlaybackOption = MacroPlaybackOption.REPEAT;
+                                    objModel.SelectedPlybackOption.Option = UtilityFunctions.GetStringValue(PlayBackOptionsEnum.HEX_3);
                                 }
-                                else if (objModel.SelectedPlybackOption.Option == UtilityFunctions.GetStringValue(PlayBackOptionsEnum.HEX_4))
+                                else if (objMapping.MacroGroup.MacroPlaybackOption == MacroPlaybackOption.REPEATUNTILRELEASE)
                                 {
-                                    objMapping.MacroGroup.MacroPlaybackOption = MacroPlaybackOption.REPEATUNTILRELEASE;
+                                    objModel.SelectedPlybackOption.Option = UtilityFunctions.GetStringValue(PlayBackOptionsEnum.HEX_4);
                                 }
 
                                 DefaultBtn.FirstOrDefault().ButtonAssignmentModel = objModel;
@@ -1946,10 +1945,13 @@ namespace Ixtelin.Synapse3.DeathAdderElite
                                 {
                                     DefaultBtn.FirstOrDefault().AssignmentValue = (UtilityFunctions.GetStringValue(MultimediaAssignmentType.EMAIL));
                                 }
-                                else if (objMapping.MultimediaGroup.MultimediaAssignment == MultimediaAssignment.PAUSE
-                                    || objMapping.MultimediaGroup.MultimediaAssignment == MultimediaAssignment.MUTE)
+                                else if (objMapping.MultimediaGroup.MultimediaAssignment == MultimediaAssignment.PAUSE)
                                 {
                                     DefaultBtn.FirstOrDefault().AssignmentValue = (UtilityFunctions.GetStringValue(MultimediaAssignmentType.PAUSE));
+                                }
+                                else if (objMapping.MultimediaGroup.MultimediaAssignment == MultimediaAssignment.MUTE)
+                                {
+                                    DefaultBtn.FirstOrDefault().AssignmentValue = (UtilityFunctions.GetStringValue(MultimediaAssignmentType.MUTE));
                                 }
                                 else if (objMapping.MultimediaGroup.MultimediaAssignment == MultimediaAssignment.MYCOMPUTER)
                                 {

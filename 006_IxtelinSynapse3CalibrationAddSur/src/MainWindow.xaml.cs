@@ -182,7 +182,7 @@ namespace Ixtelin.Synapse3.CalibrationAddSurfacePopUp
         private void MainWindow_Unloaded(object sender, RoutedEventArgs e)
         {
             // Unloaded restores the cursor, removes every event hook added in Loaded and the
-            // constructor, and disposes the backend clients.
+            // constructor, stops the timeouts and disposes the backend clients.
             Mouse.OverrideCursor = Cursors.Arrow;
             UtilityFunctions.LanguageChange -= UtilityFunctions_LanguageChange;
             dec.OnCalibrationStatusChanged -= Dec_OnCalibrationStatusChanged;
@@ -190,6 +190,8 @@ namespace Ixtelin.Synapse3.CalibrationAddSurfacePopUp
 
             overlayBorder.PreviewMouseLeftButtonDown -= OverlayBorder_PreviewMouseLeftButtonDown;
 
+            pixerTimerStart.Stop();
+            pixerTimer.Stop();
             _sensorCalibrationClient?.Dispose();
             _sensorCalibrationClient = null;
             _swapMouseButtonsClient?.Dispose();
@@ -392,6 +394,8 @@ namespace Ixtelin.Synapse3.CalibrationAddSurfacePopUp
                     // ends in the failure view.
                     if (previousstatus == CalibrationStatus.Perfect)
                     {
+                        pixerTimerCounter = 0;
+                        pixerTimer.Stop();
                         btnClose.IsEnabled = true;
                         previousstatus = status;
 
@@ -459,6 +463,8 @@ namespace Ixtelin.Synapse3.CalibrationAddSurfacePopUp
                         #region OldLogic
                         // The -1 sentinel reported after progress is treated as a failure. The
                         // added surface is rolled back the same way as for Halt.
+                        pixerTimerCounter = 0;
+                        pixerTimer.Stop();
                         btnClose.IsEnabled = true;
                         previousstatus = status;
 
@@ -509,6 +515,8 @@ namespace Ixtelin.Synapse3.CalibrationAddSurfacePopUp
                     {
                         // Invalid closes the popup without showing the failure view. The model's
                         // selected mat is written back to the backend before closing.
+                        pixerTimerCounter = 0;
+                        pixerTimer.Stop();
                         previousstatus = status;
                         SetPreviousMatSelected();
                         if (!isRecalibrationCall)
@@ -636,6 +644,10 @@ namespace Ixtelin.Synapse3.CalibrationAddSurfacePopUp
                         ((CalibrationModel)this.DataContext).GetDeviceMatCollection.ToList().Where(p => p.MatID == _sensorCalibration.ActiveSurfaceGuid).First().IsSelected = true;
                         this.Close();
                     }
+                }
+                else
+                {
+                    btnClose.IsEnabled = true;
                 }
             
             // When the list holds only one entry, the model's add-button item is removed after
@@ -769,10 +781,10 @@ namespace Ixtelin.Synapse3.CalibrationAddSurfacePopUp
             {
                 // For recalibration, the stored surface's date and the active surface are updated
                 // before the model selection changes.
-                _sensorCalibration.Surfaces.Where(p => p.Id == recalibratematitem.MatID).First().CalibrationDate = DateTime.Now.ToString("dd MMM yyyy").ToUpper(CultureInfo.InvariantCulture);
+                _sensorCalibration.Surfaces.Where(p => p.Id == recalibratematitem.MatID).First().CalibrationDate = DateTime.Now.ToString("dd MMM yyyy", CultureInfo.CreateSpecificCulture("en-US")).ToUpper(CultureInfo.InvariantCulture);
                 _sensorCalibration.ActiveSurfaceGuid = _sensorCalibration.Surfaces.Where(p => p.Id == recalibratematitem.MatID).First().Id;
                 _sensorCalibrationClient.Set(_sensorCalibration);
-                recalibratematitem.CalibrationDate = DateTime.Now.ToString("dd MMM yyyy").ToUpper(CultureInfo.InvariantCulture);
+                recalibratematitem.CalibrationDate = DateTime.Now.ToString("dd MMM yyyy", CultureInfo.CreateSpecificCulture("en-US")).ToUpper(CultureInfo.InvariantCulture);
                 ((CalibrationModel)this.DataContext).GetDeviceMatCollection.ToList().ForEach(p => p.IsSelected = false);
                 ((CalibrationModel)this.DataContext).GetDeviceMatCollection.ToList().FirstOrDefault(o => o.MatID == recalibratematitem.MatID).IsSelected = true;
                 recalibratematitem.IsSelected = true;
@@ -948,6 +960,14 @@ namespace Ixtelin.Synapse3.CalibrationAddSurfacePopUp
                 MatStack.Children.Clear();
                 MatStack.Children.Add(CustomLeftClickStack);
             }
+            else
+            {
+                // The backend refused the surface, so no run starts: the popup is given back.
+                pixerTimerStart.Stop();
+                Mouse.OverrideCursor = Cursors.Arrow;
+                btnClose.IsEnabled = true;
+                SurfaceList.IsEnabled = true;
+            }
         }
 
         /// <summary>
@@ -965,6 +985,7 @@ namespace Ixtelin.Synapse3.CalibrationAddSurfacePopUp
                     StackPanel claibrationStack = (StackPanel)FindResource("ClaibrationStack");
                     MatStack.Children.Clear();
                     MatStack.Children.Add(claibrationStack);
+                    ((MatStack.Children[0] as StackPanel).Children[3] as ProgressBar).Loaded -= this.ProgressBar_Loaded;
                     ((MatStack.Children[0] as StackPanel).Children[3] as ProgressBar).Loaded += this.ProgressBar_Loaded;
                 }
                 else if (mainChildStack.Name == "CustomLeftClickStack")

@@ -95,9 +95,10 @@ namespace Ixtelin.Synapse3.MouseCalibrationControl
 
 		private void CalibrationControl_Loaded(object sender, RoutedEventArgs e)
 		{
-			((ObservableCollection<Device>)ApplicationSetting._instance.PlugedDevices).CollectionChanged += PlugedDevices_CollectionChanged;
 			// Unsubscribing before subscribing keeps a single handler when Loaded fires more than
 			// once.
+			((ObservableCollection<Device>)ApplicationSetting._instance.PlugedDevices).CollectionChanged -= PlugedDevices_CollectionChanged;
+			((ObservableCollection<Device>)ApplicationSetting._instance.PlugedDevices).CollectionChanged += PlugedDevices_CollectionChanged;
 			UtilityFunctions.LanguageChange -= UtilityFunctions_LanguageChanged;
 			UtilityFunctions.LanguageChange += UtilityFunctions_LanguageChanged;
 			dec.OnCalibrationStatusChanged -= Dec_OnCalibrationStatusChanged;
@@ -132,6 +133,10 @@ namespace Ixtelin.Synapse3.MouseCalibrationControl
 			if (_sensorCalibration.State != 0)
 			{
 				liftOffSlider.IsEnabled = true;
+			}
+			else
+			{
+				liftOffSlider.IsEnabled = false;
 			}
 		}
 
@@ -505,7 +510,7 @@ namespace Ixtelin.Synapse3.MouseCalibrationControl
 			// This looks up the freshly read surface list by MatID before deleting. The tile is
 			// removed from the list only when the device delete succeeds.
 			int index = _sensorCalibration.Surfaces.FindIndex((Surface p) => p.Id == ixtelinMatCalibration.MatID);
-			Surface surface = _sensorCalibration.Surfaces[index];
+			Surface surface = index >= 0 ? _sensorCalibration.Surfaces[index] : null;
 			if (surface != null && _sensorCalibrationClient.Delete(((Device)objDevice).Handle, surface.Id))
 			{
 				((CalibrationModel)base.DataContext).GetDeviceMatCollection.Remove(ixtelinMatCalibration);
@@ -536,7 +541,7 @@ namespace Ixtelin.Synapse3.MouseCalibrationControl
 			// Product 90 uses a stricter rule here than on load: custom-type surfaces are not
 			// counted, so the add tile is removed when only custom surfaces remain. Afterwards the
 			// add tile is put back if it is missing, so at this point it is always present.
-			if (((Device)objDevice).Product_ID == 90 && ((CalibrationModel)base.DataContext).GetDeviceMatCollection.Where((IxtelinMatCalibration p) => !p.IsAddButton && p.MatType != MatType.CustomSurface.ToString() && !p.IsDefault).Count() == 0)
+			if (((Device)objDevice).Product_ID == 90 && ((CalibrationModel)base.DataContext).GetDeviceMatCollection.Where((IxtelinMatCalibration p) => !p.IsAddButton && p.MatType != MatType.Custom.ToString() && !p.IsDefault).Count() == 0)
 			{
 				IxtelinMatCalibration ixtelinMatCalibration2 = ((CalibrationModel)base.DataContext).GetDeviceMatCollection.Where((IxtelinMatCalibration p) => p.IsAddButton).FirstOrDefault();
 				if (ixtelinMatCalibration2 != null)

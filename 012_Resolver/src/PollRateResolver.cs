@@ -12,13 +12,15 @@ namespace Resolver
     public unsafe class PollRateResolver : IDeviceFeatureResolver<PollingRate>, IDisposable
     {
         private int id;
+        private IDeviceDetection detection;
         /// <summary>
         /// detection may be null; then only devices connected at construction are registered.
         /// devices must not be null.
         /// </summary>
         public PollRateResolver(IDeviceDetection detection, IThreadSafeList<ConnectedDevice> devices)
         {
-            //Subscribe to Device Detection Events
+            //Subscribe to Device Detection Events; Dispose unsubscribes
+            this.detection = detection;
             if (detection != null)
             {
                 detection.DeviceAdded += DeviceAdded;
@@ -86,6 +88,11 @@ namespace Resolver
 
         protected virtual void Dispose(bool disposing)
         {
+            if (disposing && detection != null)
+            {
+                detection.DeviceAdded -= DeviceAdded;
+                detection.DeviceRemoved -= DeviceRemoved;
+            }
         }
 
         public void Dispose()

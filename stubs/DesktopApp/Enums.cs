@@ -53,6 +53,7 @@ namespace Ixtelin.Synapse3.Common
     {
         [Description("Volume Up")] VOLUMEUP,
         [Description("Volume Down")] VOLUMEDOWN,
+        [Description("Mute")] MUTE,
         [Description("Play")] PLAY,
         [Description("Pause")] PAUSE,
         [Description("Next Track")] NEXT,

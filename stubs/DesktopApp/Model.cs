@@ -220,8 +220,7 @@ namespace Ixtelin.Synapse3.Model
 
     public enum MatType
     {
-        Custom,
-        CustomSurface
+        Custom
     }
 
     /// <summary>One tile of the calibration views: a surface, the default tile or the add tile.</summary>
